@@ -131,9 +131,9 @@ public class Lattice : MonoBehaviour
 					Vector3 point = new Vector3(j,k,i*2);
 
 					if(j%2 == 0)
-						point.z += 0.5f;
+						point.z += 1;
 					if(k%2 == 0)
-						point.x += 0.5f;
+						point.x += 1;
 
 					// check if the point is within 
 					if(Vector3.Distance(point, center) > diameter/2) {
