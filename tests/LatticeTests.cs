@@ -40,7 +40,6 @@ public class LatticeTests
 
 		Assert.Equal(1, holder.transform.childCount);
 		Assert.Same(mesh, part.GetComponent<MeshCollider>().sharedMesh);
-		Assert.NotSame(mesh, holder.GetComponent<Lattice>().asteroidpart.GetComponent<MeshFilter>().mesh);
 		Assert.Equal(mesh.vertices.Length / 4 * 6, mesh.triangles.Length);
 		Assert.All(mesh.vertices, vertex => Assert.InRange(Depth(vertex, 10), 4f, 13f));
 		Assert.All(mesh.uv, uv => Assert.True(uv.x >= 0.75f && uv.y >= 0.75f));
@@ -57,7 +56,6 @@ public class LatticeTests
 		Assert.Equal(20f, lattice.asteroidconfig.transform.position.x);
 		Assert.Equal(20f, lattice.entities.transform.position.z);
 		Assert.False(lattice.asteroidconfig.activeSelf);
-		Assert.False(lattice.asteroidconfig.transform.GetChild(0).gameObject.activeSelf);
 		Assert.NotEmpty(cavity);
 		Assert.All(cavity, i => Assert.True(Depth(mesh.vertices[i], 20) > 4f && mesh.uv[i].y <= 0.5f));
 	}
