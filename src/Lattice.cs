@@ -335,10 +335,10 @@ public class Lattice : MonoBehaviour
 			
 			// The four UVs lie at the edge midpoints of a 0.25 square starting at meshCol, one per
 			// face corner in the order added above.
-			uvarray.Add(meshCol+new Vector2((float)0.125,(float)0.000));
-			uvarray.Add(meshCol+new Vector2((float)0.125,(float)0.250));
-			uvarray.Add(meshCol+new Vector2((float)0.000,(float)0.125));
-			uvarray.Add(meshCol+new Vector2((float)0.250,(float)0.125));
+			uvarray.Add(meshCol+new Vector2(0.125f,0.000f));
+			uvarray.Add(meshCol+new Vector2(0.125f,0.250f));
+			uvarray.Add(meshCol+new Vector2(0.000f,0.125f));
+			uvarray.Add(meshCol+new Vector2(0.250f,0.125f));
 			
 			triangleArray.Add(columnVertexCount);
 			triangleArray.Add(columnVertexCount+2);
