@@ -202,15 +202,15 @@ public class Lattice : MonoBehaviour
 						// The thresholds use integer division, e.g. diameter 10 gives bands at 1,
 						// 2, 5 and 7.
 						if( dist < diameter/8 )
-							meshCol = new Vector3(0.25f, 0.00f);
+							meshCol = new Vector2(0.25f, 0.00f);
 						else if( dist < diameter/4 )
-							meshCol = new Vector3(0.00f, 0.25f);
+							meshCol = new Vector2(0.00f, 0.25f);
 						else if( dist < 2*diameter/4)
-							meshCol = new Vector3(0.75f, 0.25f);
+							meshCol = new Vector2(0.75f, 0.25f);
 						else if( dist < 3*diameter/4)
-							meshCol = new Vector3(0.50f, 0.25f);
+							meshCol = new Vector2(0.50f, 0.25f);
 						else 
-							meshCol = new Vector3(0.75f, 0.75f);
+							meshCol = new Vector2(0.75f, 0.75f);
 
 
 						addMesh(ref verticies, ref uvarray, ref tris, centre, surroundings, meshCol);

@@ -12,10 +12,6 @@ namespace UnityEngine
 		public float y;
 		public float z;
 
-		public Vector3(float x, float y) : this(x, y, 0f)
-		{
-		}
-
 		public Vector3(float x, float y, float z)
 		{
 			this.x = x;
@@ -63,11 +59,6 @@ namespace UnityEngine
 		public static Vector2 operator +(Vector2 a, Vector2 b)
 		{
 			return new Vector2(a.x+b.x, a.y+b.y);
-		}
-
-		public static implicit operator Vector2(Vector3 v)
-		{
-			return new Vector2(v.x, v.y);
 		}
 	}
 
