@@ -64,7 +64,7 @@ public class Lattice : MonoBehaviour
 
 	bool InRoom(Collider a, Vector3 point, int x, int y, int z)
 	{
-		RaycastHit hit = new RaycastHit();
+		RaycastHit hit;
 		// Cells sit at twice their lattice position in world space, so the test point is doubled
 		// to line up with the room colliders.
 		Vector3 dir = point*2;
@@ -72,9 +72,7 @@ public class Lattice : MonoBehaviour
 		Vector3 delta = a.transform.position-dir;
 		// A ray from the cell to the collider's centre that hits the collider's surface means the
 		// cell is outside it; no hit counts as inside the room.
-		bool raycasthit = a.Raycast(new Ray(dir, delta), out hit, delta.magnitude);
-
-		if(raycasthit)
+		if(a.Raycast(new Ray(dir, delta), out hit, delta.magnitude))
 		    return false;
 
 		RoomTexture rt = a.gameObject.GetComponent<RoomTexture>();
