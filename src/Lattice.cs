@@ -62,20 +62,20 @@ public class Lattice : MonoBehaviour
 
 
 
-	bool InRoom(Collider a, Vector3 point, int x, int y, int z)
+	bool InRoom(Collider room, Vector3 point, int x, int y, int z)
 	{
 		RaycastHit hit;
 		// Cells sit at twice their lattice position in world space, so the test point is doubled
 		// to line up with the room colliders.
-		Vector3 dir = point*2;
+		Vector3 origin = point*2;
 
-		Vector3 delta = a.transform.position-dir;
+		Vector3 delta = room.transform.position-origin;
 		// A ray from the cell to the collider's centre that hits the collider's surface means the
 		// cell is outside it; no hit counts as inside the room.
-		if(a.Raycast(new Ray(dir, delta), out hit, delta.magnitude))
+		if(room.Raycast(new Ray(origin, delta), out hit, delta.magnitude))
 		    return false;
 
-		RoomTexture rt = a.gameObject.GetComponent<RoomTexture>();
+		RoomTexture rt = room.gameObject.GetComponent<RoomTexture>();
 		if ( rt == null || rt.texture <= 0 ) 
 			return true;
 
