@@ -325,7 +325,7 @@ public class Lattice : MonoBehaviour
 				continue;
 			}
 
-			int columnVertexCount = vertexArray.Count;
+			int firstVertex = vertexArray.Count;
 			for(int i = 0; i < 4; i++)
 				vertexArray.Add(new Vector3(dodec_vertices[dodec_tris[s,i],0] + center.x,  
 				                            dodec_vertices[dodec_tris[s,i],1] + center.y, 
@@ -338,13 +338,13 @@ public class Lattice : MonoBehaviour
 			uvarray.Add(meshCol+new Vector2(0.000f,0.125f));
 			uvarray.Add(meshCol+new Vector2(0.250f,0.125f));
 			
-			triangleArray.Add(columnVertexCount);
-			triangleArray.Add(columnVertexCount+2);
-			triangleArray.Add(columnVertexCount+1);
+			triangleArray.Add(firstVertex);
+			triangleArray.Add(firstVertex+2);
+			triangleArray.Add(firstVertex+1);
 			
-			triangleArray.Add(columnVertexCount);
-			triangleArray.Add(columnVertexCount+1);
-			triangleArray.Add(columnVertexCount+3);	
+			triangleArray.Add(firstVertex);
+			triangleArray.Add(firstVertex+1);
+			triangleArray.Add(firstVertex+3);	
 			
 			
 		}
